@@ -1,8 +1,6 @@
 // Does for a game what Unity does: puts ObvaNexBehaviour in the first scene, runs frames until the
 // config has loaded, then reads the keys named on the command line.
 using System;
-using System.Diagnostics;
-using System.Threading;
 using ObvaNex;
 using UnityEngine;
 
@@ -18,14 +16,7 @@ static class Program
 
 		bool loaded = false;
 		Core.Instance.onCfgLoadCompete += () => loaded = true;
-		var clock = Stopwatch.StartNew();
-		double last = 0;
-		while (!loaded && clock.Elapsed.TotalSeconds < 5) {
-			Thread.Sleep(10);
-			double now = clock.Elapsed.TotalSeconds;
-			Engine.Step((float)(now - last));
-			last = now;
-		}
+		Engine.Run(5, () => loaded);
 
 		for (int i = 1; i < args.Length; i++)
 			Console.WriteLine(args[i] + " = " + Core.Instance.GetCfgStr(args[i], "(none)"));

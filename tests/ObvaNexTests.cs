@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -48,30 +46,14 @@ namespace ObvaNex.Tests
 			m_loaded = 0;
 		}
 
-		ObvaNexBehaviour Start(string serverUrl, bool differentPlatforms = false)
+		void Start(string serverUrl, bool differentPlatforms = false)
 		{
 			var behaviour = new GameObject("ObvaNex").AddComponent<ObvaNexBehaviour>();
 			behaviour.serverUrl = serverUrl;
 			behaviour.differentPlatforms = differentPlatforms;
 			behaviour.cacheHoursInterval = 24;
 			Core.Instance.onCfgLoadCompete += () => m_loaded++;
-			RunFrames(0.01);
-			return behaviour;
-		}
-
-		/// <summary>
-		/// Steps the engine with the real time elapsed, for the given seconds or until done.
-		/// </summary>
-		static void RunFrames(double seconds, Func<bool> done = null)
-		{
-			var clock = Stopwatch.StartNew();
-			double last = 0;
-			while (clock.Elapsed.TotalSeconds < seconds && (done == null || !done())) {
-				Thread.Sleep(5);
-				double now = clock.Elapsed.TotalSeconds;
-				Engine.Step((float)(now - last));
-				last = now;
-			}
+			Engine.Run(0.01);
 		}
 
 		[Fact]
@@ -80,7 +62,7 @@ namespace ObvaNex.Tests
 			using (var server = new ConfigServer()) {
 				server.files["/" + Application.platform + "/Config.json"] = ConfigJson;
 				Start(server.url, true);
-				RunFrames(5, () => m_loaded > 0);
+				Engine.Run(5, () => m_loaded > 0);
 
 				Assert.Equal(1, m_loaded);
 				Assert.True(Core.Instance.IsCfgLoaded);
@@ -92,7 +74,7 @@ namespace ObvaNex.Tests
 
 				// A second copy would throw in its Update if it did not destroy itself.
 				Start("http://127.0.0.1:1");
-				RunFrames(0.1);
+				Engine.Run(0.1);
 				Assert.Equal(server.url, Core.Instance.Url);
 				Assert.Equal(1, m_loaded);
 			}
@@ -106,12 +88,12 @@ namespace ObvaNex.Tests
 				server.files["/Config.json"] = ConfigJson;
 				url = server.url;
 				Start(url);
-				RunFrames(5, () => m_loaded > 0);
+				Engine.Run(5, () => m_loaded > 0);
 			}
 
 			NewStart();
 			Start(url);
-			RunFrames(5, () => m_loaded > 0);
+			Engine.Run(5, () => m_loaded > 0);
 
 			Assert.Equal(1, m_loaded);
 			Assert.True(Core.Instance.IsCfgLoaded);
@@ -145,7 +127,7 @@ namespace ObvaNex.Tests
 			using (var server = new ConfigServer()) {
 				Start(server.url);
 				ConnectionUtils.IsInternetAccessAvailable(answers.Add);
-				RunFrames(2.5);
+				Engine.Run(2.5);
 			}
 			Assert.Equal(new[] { true }, answers);
 
@@ -155,9 +137,9 @@ namespace ObvaNex.Tests
 			NewStart();
 			Start("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
 			ConnectionUtils.IsInternetAccessAvailable(answers.Add, 1f);
-			RunFrames(1.5);
+			Engine.Run(1.5);
 			silent.Stop();
-			RunFrames(0.5);
+			Engine.Run(0.5);
 			Assert.Equal(new[] { false }, answers);
 		}
 

@@ -3,10 +3,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -254,6 +256,22 @@ namespace UnityEngine
 			foreach (var coroutine in s_coroutines.ToArray()) {
 				if (s_coroutines.Contains(coroutine) && !coroutine.Waiting)
 					coroutine.Resume();
+			}
+		}
+
+		/// <summary>
+		/// Runs frames, each stepped by the real time elapsed since the one before, for the given
+		/// seconds or until done returns true.
+		/// </summary>
+		public static void Run(double seconds, Func<bool> done = null)
+		{
+			var clock = Stopwatch.StartNew();
+			double last = 0;
+			while (clock.Elapsed.TotalSeconds < seconds && (done == null || !done())) {
+				Thread.Sleep(10);
+				double now = clock.Elapsed.TotalSeconds;
+				Step((float)(now - last));
+				last = now;
 			}
 		}
 
