@@ -21,7 +21,7 @@ namespace ObvaNex
 			get
 			{
 				if (s_core == null)
-					s_core = new ObvaNex.Core ();
+					s_core = new Core ();
 
 				return s_core;
 			}

@@ -35,8 +35,7 @@ namespace ObvaNex
 
         public static DateTime SecondsToDateTime(double seconds)
         {
-            var result = new DateTime();
-            return result.Add(TimeSpan.FromSeconds(seconds));
+            return new DateTime().Add(TimeSpan.FromSeconds(seconds));
         }
 
         public static DateTime GetDayBegin()
@@ -77,14 +76,12 @@ namespace ObvaNex
 
         public static string TimeSpanToJson(TimeSpan timeSpan)
         {
-            var data = ConvertTimeSpan(timeSpan.ToString(), ':', '.');
-            return data;
+            return ConvertTimeSpan(timeSpan.ToString(), ':', '.');
         }
 
         public static TimeSpan TimeSpanFromJson(string text)
         {
-            text = ConvertTimeSpan(text, '.', ':');
-            return TimeSpan.Parse(text);
+            return TimeSpan.Parse(ConvertTimeSpan(text, '.', ':'));
         }
     }
 }

@@ -76,7 +76,7 @@ namespace ObvaNex
 			var res = LoadObject<T>(key);
 			if(res == null)
 			{
-				res = Activator.CreateInstance<T>();
+				res = new T();
 			}
 			return res;
 		}
